@@ -1,0 +1,7 @@
+namespace Draterio.Xna.Framework.Actions
+{
+    /// <summary>
+    /// A delegate used in ActionCallMethod
+    /// </summary>
+    public delegate void ActionCallMethodDelegate(object sender);
+}

@@ -1,0 +1,9 @@
+namespace Ionic.Zlib
+{
+    public enum CompressionMode
+    {
+        Compress = 0,
+        Decompress = 1,
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace Ionic.Zlib
+{
+    internal enum DeflateFlavor
+    {
+        Store,
+        Fast,
+        Slow
+    }
+
+}
