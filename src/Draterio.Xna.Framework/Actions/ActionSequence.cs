@@ -39,7 +39,7 @@ namespace Draterio.Xna.Framework.Actions
         /// Constructor.
         /// </summary>
         /// <param name="actions">The array of actions to use.</param>
-        public ActionSequence(Action[] actions)
+        public ActionSequence(params Action[] actions)
         {
             MyActions = actions;
         }

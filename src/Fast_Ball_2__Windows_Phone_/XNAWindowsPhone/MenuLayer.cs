@@ -439,11 +439,11 @@ namespace FastBall2_XBox360
         }
         #region Start Specific Animations
         private void RollAnimationFinished(object sender){
-            ActionInterval rotate = new ActionRepeatForever(new ActionRotateBy(TimeSpan.FromSeconds(5), 360));
+            Action rotate = new ActionRepeatForever(new ActionRotateBy(TimeSpan.FromSeconds(5), 360));
             this.MyMenuBall.Actions.Add(rotate);
             ActionInterval fadeOutAction = new ActionFadeOut(TimeSpan.FromSeconds(0.5));
             ActionCallMethod fadeAnimationFinishedMethod = new ActionCallMethod(FadeAnimationCompleted);
-            ActionInterval colorLayerAction = new ActionSpawn(new Action[] { fadeOutAction, fadeAnimationFinishedMethod });
+            Action colorLayerAction = new ActionSpawn(new Action[] { fadeOutAction, fadeAnimationFinishedMethod });
             this.MyColorLayer.Actions.Add(colorLayerAction);
         }
         private void FadeAnimationCompleted(object sender)
