@@ -173,19 +173,19 @@ namespace FastBall2_XBox360
             switch(GameData.LevelPack)
             {
                 case 1:
-                    for (int i = 1; i<GameData.TotalLevelCount; i++)
+                    for (int i = 1; i<=GameData.TotalLevelCount; i++)
                 {
                     result += GetScoreValue("ProgressiveLevel" + i.ToString() + "Score");
                 }
                     break;
                 case 2:
-                    for (int i = 1; i < GameData.TotalLevelCount2; i++)
+                    for (int i = 1; i <= GameData.TotalLevelCount2; i++)
                     {
                         result += GetScoreValue("ProgressiveLevel" + i.ToString() + "Score2");
                     }
                     break;
                 case 3:
-                    for (int i = 1; i < GameData.TotalLevelCount3; i++)
+                    for (int i = 1; i <= GameData.TotalLevelCount3; i++)
                     {
                         result += GetScoreValue("ProgressiveLevel" + i.ToString() + "Score3");
                     }
