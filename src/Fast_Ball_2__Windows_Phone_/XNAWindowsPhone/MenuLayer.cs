@@ -499,6 +499,13 @@ namespace FastBall2_XBox360
                 if (GameState.SaveDevice == null || ((SaveDevice)GameState.SaveDevice).IsReady)
                 {
                     GameState.LoadSettings();
+                    // This menu was built before the saved settings were loaded: build it again with them
+                    if (this.MyThemeToggle.SelectedIndex != (GameState.GameData.CurrentTheme == "Cartoon" ? 0 : 1) || this.MyMusicYesNoToggle.SelectedIndex != (GameState.GameData.PlayMusic ? 0 : 1) ||
+                        this.MySoundYesNoToggle.SelectedIndex != (GameState.GameData.PlaySound ? 0 : 1) || this.MyDifficultyToggle.SelectedIndex != ((int)GameState.GameData.GameDifficulty - 208) / 32)
+                    {
+                        Director.ReplaceScene(typeof(MenuScene));
+                        return;
+                    }
                     XBoxMenuManager.IgnoreNextButtonUp = true;
                     this.MyStartText.Visible = false;
                     this.MySelectText.Visible = true;

@@ -152,6 +152,7 @@ namespace Draterio.Xna.Framework.Menu
                     }
                     else
                     {
+                        PCurrentItem.MenuItem.Selected = false;
                         IgnoreNextButtonUp = false;
                     }
                 }
