@@ -528,7 +528,7 @@ namespace FastBall2_XBox360
 											Point startPoints2 = Point.Zero;
 
 											int tilesHoriztontalCount = Convert.ToInt32(MySheetSize.X / MyLevelMap.TileWidth);
-											Point tilePosition = new Point((tileIndex - 1 % tilesHoriztontalCount) * MyLevelMap.TileWidth, Convert.ToInt32(System.Math.Floor((double)(tileIndex / tilesHoriztontalCount)) * MyLevelMap.TileHeight));
+											Point tilePosition = new Point(((tileIndex - 1) % tilesHoriztontalCount) * MyLevelMap.TileWidth, Convert.ToInt32(System.Math.Floor((double)((tileIndex - 1) / tilesHoriztontalCount)) * MyLevelMap.TileHeight));
 
 											if (MyBallMoveDirection == 0)
 											{
