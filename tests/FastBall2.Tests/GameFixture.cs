@@ -21,6 +21,11 @@ namespace FastBall2.Tests
     {
         public static readonly string UserDataFolder = Path.Combine(Path.GetTempPath(), "FastBall2.Tests." + Environment.ProcessId);
 
+        /// <summary>
+        /// Where player one's settings are saved.
+        /// </summary>
+        public static readonly string SaveFile = Path.Combine(UserDataFolder, "EasyStorage", "PlayerOne", "FastBall2Container", "Settings.sav");
+
         private readonly BlockingCollection<Step> MySteps = new BlockingCollection<Step>();
         private readonly Thread MyThread;
         private readonly TaskCompletionSource<bool> MyStarted = new TaskCompletionSource<bool>();
@@ -94,16 +99,29 @@ namespace FastBall2.Tests
         public void Press(Buttons buttons, Vector2 leftStick = default(Vector2))
         {
             Hold(buttons, leftStick);
-            Frames(4);
+            Frames(3);
             Hold(0, Vector2.Zero);
-            Frames(4);
         }
 
+        /// <summary>
+        /// Holds the buttons (and the left stick) down, the others up, from the frame the game sees them.
+        /// </summary>
         public void Hold(Buttons buttons, Vector2 leftStick = default(Vector2))
         {
             On(() => MyPad.Set(buttons, leftStick));
-            Frames(2);
+            Until(() =>
+            {
+                GamePadState state = GamePad.GetState(PlayerIndex.One);
+                return state.ThumbSticks.Left == leftStick && Array.TrueForAll(PadButtons, button => state.IsButtonDown(button) == ((buttons & button) != 0));
+            });
+            Frames(1);
         }
+
+        private static readonly Buttons[] PadButtons =
+        {
+            Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.Start,
+            Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight
+        };
 
         /// <summary>
         /// Reads a private field of one of the game's objects.
@@ -111,6 +129,14 @@ namespace FastBall2.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Reads a private field of the current scene.
+        /// </summary>
+        public static T SceneField<T>(string name)
+        {
+            return Field<T>(Director.CurrentScene, name);
         }
 
         public void Dispose()

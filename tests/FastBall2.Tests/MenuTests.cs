@@ -12,14 +12,13 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
+using static FastBall2.Tests.GameFixture;
 
 namespace FastBall2.Tests
 {
     [Collection("Game")]
     public class MenuTests
     {
-        private static readonly string SaveFile = Path.Combine(GameFixture.UserDataFolder, "EasyStorage", "PlayerOne", "FastBall2Container", "Settings.sav");
-
         private readonly GameFixture Game;
 
         public MenuTests(GameFixture game)
@@ -32,11 +31,6 @@ namespace FastBall2.Tests
             get { return (MenuScene)Director.CurrentScene; }
         }
 
-        private T Field<T>(string name)
-        {
-            return GameFixture.Field<T>(Scene, name);
-        }
-
         /// <summary>
         /// A new start of the menu, as after a start of the program: nobody signed in, no save device,
         /// the save file holding the given data (none when null).
@@ -46,7 +40,7 @@ namespace FastBall2.Tests
             Game.Hold(0);
             Game.On(() =>
             {
-                GameFixture.Field<Dictionary<PlayerIndex, SignedInGamer>>(Gamer.SignedInGamers, "MyGamers").Clear();
+                Field<Dictionary<PlayerIndex, SignedInGamer>>(Gamer.SignedInGamers, "MyGamers").Clear();
                 GameState.SetSaveDevice(null);
                 if (File.Exists(SaveFile))
                 {
@@ -64,7 +58,7 @@ namespace FastBall2.Tests
                 GameState.GameData = new GameData();
                 Director.ReplaceScene(typeof(MenuScene));
             });
-            Game.Until(() => Director.CurrentScene is MenuScene && GameFixture.Field<bool>(Director.CurrentScene, "IsStartShowing"));
+            Game.Until(() => Director.CurrentScene is MenuScene && Field<bool>(Director.CurrentScene, "IsStartShowing"));
         }
 
         /// <summary>
@@ -73,7 +67,7 @@ namespace FastBall2.Tests
         private void PressStart()
         {
             Game.Hold(Buttons.A);
-            Game.Until(() => Director.CurrentScene is MenuScene && !Field<bool>("IsWaitingForSaveDevice"));
+            Game.Until(() => Director.CurrentScene is MenuScene && !SceneField<bool>("IsWaitingForSaveDevice"));
             Game.Hold(0);
             WaitForMoves();
         }
@@ -97,7 +91,7 @@ namespace FastBall2.Tests
 
         private bool Visible(string name)
         {
-            return Game.On(() => Field<Node>(name).Visible);
+            return Game.On(() => SceneField<Node>(name).Visible);
         }
 
         [Fact]
@@ -107,8 +101,8 @@ namespace FastBall2.Tests
             Game.On(() => Director.ReplaceScene(typeof(SplashScene)));
             Game.Until(() => Director.CurrentScene is SplashScene);
             Game.Until(() => Director.CurrentScene is MenuScene, 10);
-            Assert.True(Game.On(() => Field<Sprite>("MyMenuBall").Position.X < 0));
-            Game.Until(() => Field<Sprite>("MyMenuBall").Position.X == 1280 * 5.5f / 8, 10);
+            Assert.True(Game.On(() => SceneField<Sprite>("MyMenuBall").Position.X < 0));
+            Game.Until(() => SceneField<Sprite>("MyMenuBall").Position.X == 1280 * 5.5f / 8, 10);
             Assert.True(Visible("MyStartText"));
             Assert.False(Visible("MySelectText"));
         }
@@ -125,14 +119,14 @@ namespace FastBall2.Tests
             Assert.True(GameState.SaveDevice.IsReady);
             Assert.Equal(4, GameState.GameData.HighestLevel);
             Assert.Equal(3, GameState.GameData.TokenCount);
-            Assert.Equal(Vector2.Zero, Game.On(() => Field<Layer>("MyMainMenuLayer").Position));
+            Assert.Equal(Vector2.Zero, Game.On(() => SceneField<Layer>("MyMainMenuLayer").Position));
             Assert.False(Visible("MyStartText"));
             Assert.True(Visible("MyPurchaseText"));
 
             // the released A clicked nothing: Play shows its normal image and the level pack screen stays away
             Game.Frames(30);
-            Assert.Same(Field<MenuItem>("MyPlayButton"), Focused);
-            Assert.False(Field<MenuItem>("MyPlayButton").Selected);
+            Assert.Same(SceneField<MenuItem>("MyPlayButton"), Focused);
+            Assert.False(SceneField<MenuItem>("MyPlayButton").Selected);
             Assert.False(Visible("MyLevelPackLayer"));
         }
 
@@ -141,12 +135,12 @@ namespace FastBall2.Tests
         {
             OpenMenu(null);
             PressStart();
-            Assert.Same(Field<MenuItem>("MyPlayButton"), Focused);
+            Assert.Same(SceneField<MenuItem>("MyPlayButton"), Focused);
 
             Press(Buttons.DPadUp);
-            Assert.Same(Field<MenuItem>("MyOptionsButton"), Focused);
+            Assert.Same(SceneField<MenuItem>("MyOptionsButton"), Focused);
             Press(0, new Vector2(1, 0));
-            MenuItem help = Field<MenuItem>("MyHelpButton");
+            MenuItem help = SceneField<MenuItem>("MyHelpButton");
             Assert.Same(help, Focused);
             Game.Frames(10);
             Assert.NotEqual(Vector2.One, Game.On(() => help.Scale));
@@ -174,7 +168,7 @@ namespace FastBall2.Tests
             Press(Buttons.A);
             Press(Buttons.A);
             Assert.True(Visible("MySettingsLayer"));
-            Assert.Same(Field<MenuItem>("MySettingsBackButton"), Focused);
+            Assert.Same(SceneField<MenuItem>("MySettingsBackButton"), Focused);
 
             Press(Buttons.DPadDown);
             Press(Buttons.A);
@@ -186,7 +180,7 @@ namespace FastBall2.Tests
             Assert.Equal(MediaState.Playing, Game.On(() => MediaPlayer.State));
 
             Press(Buttons.DPadLeft);
-            Assert.Same(Field<MenuItem>("MyDifficultyToggle"), Focused);
+            Assert.Same(SceneField<MenuItem>("MyDifficultyToggle"), Focused);
             Press(Buttons.A);
             Assert.Equal(272f, GameState.GameData.GameDifficulty);
             Press(Buttons.A);
@@ -199,8 +193,8 @@ namespace FastBall2.Tests
             MenuScene before = Scene;
             Press(Buttons.B);
             Game.Until(() => Director.CurrentScene != before);
-            Assert.Equal("FuturisticMenuBackground", Game.On(() => GameFixture.Field<Texture2D>(Field<Sprite>("MyMenuBackground"), "MyTexture2D").Name));
-            Assert.Equal(1, Game.On(() => Field<MenuItemToggle>("MyThemeToggle").SelectedIndex));
+            Assert.Equal("FuturisticMenuBackground", Game.On(() => Field<Texture2D>(SceneField<Sprite>("MyMenuBackground"), "MyTexture2D").Name));
+            Assert.Equal(1, Game.On(() => SceneField<MenuItemToggle>("MyThemeToggle").SelectedIndex));
         }
 
         [Fact]
@@ -221,12 +215,12 @@ namespace FastBall2.Tests
             Press(Buttons.A);
             Assert.False(Visible("MyCreditsText"));
             Assert.True(Visible("MyOptionsMenu"));
-            Assert.Same(Field<MenuItem>("MyCreditsButton"), Focused);
+            Assert.Same(SceneField<MenuItem>("MyCreditsButton"), Focused);
 
             Press(Buttons.DPadDown);
             Press(Buttons.A);
             Assert.True(Visible("MyStatisticsText"));
-            string statistics = Game.On(() => Field<Label>("MyStatisticsText").Text);
+            string statistics = Game.On(() => SceneField<Label>("MyStatisticsText").Text);
             Assert.Contains("Beginning Hi Score : 350", statistics);
             Assert.Contains("Evolution Hi Score : 70", statistics);
             Assert.Contains("Experience Hi Score : 0", statistics);
@@ -280,8 +274,8 @@ namespace FastBall2.Tests
             PressStart();
             Press(Buttons.A);
             Assert.True(Visible("MyLevelPackLayer"));
-            Assert.Equal(128, Field<MenuItem>("MyEvolutionButton").Opacity);
-            Assert.Equal(128, Field<MenuItem>("MyExperienceButton").Opacity);
+            Assert.Equal(128, SceneField<MenuItem>("MyEvolutionButton").Opacity);
+            Assert.Equal(128, SceneField<MenuItem>("MyExperienceButton").Opacity);
 
             Press(Buttons.DPadDown);
             Press(Buttons.A);
@@ -292,9 +286,9 @@ namespace FastBall2.Tests
             Press(Buttons.DPadUp);
             Press(Buttons.A);
             Assert.True(Visible("MyPlayLayer"));
-            Label levelNumber = Field<Label>("MyLevelNoLabel");
+            Label levelNumber = SceneField<Label>("MyLevelNoLabel");
             Assert.Equal("01", levelNumber.Text);
-            Assert.Equal(128, Field<MenuItem>("MyDecreaseButton").Opacity);
+            Assert.Equal(128, SceneField<MenuItem>("MyDecreaseButton").Opacity);
 
             Press(Buttons.DPadUp);
             Press(Buttons.DPadRight);
@@ -303,7 +297,7 @@ namespace FastBall2.Tests
                 Press(Buttons.A);
             }
             Assert.Equal("03", levelNumber.Text);
-            Assert.Equal(128, Field<MenuItem>("MyIncreaseButton").Opacity);
+            Assert.Equal(128, SceneField<MenuItem>("MyIncreaseButton").Opacity);
             Press(Buttons.DPadLeft);
             for (int i = 0; i < 3; i++)
             {
@@ -327,17 +321,17 @@ namespace FastBall2.Tests
             OpenMenu(new GameData { HighestLevel = 13, HighestLevel2 = 5, CurrentLevel2 = 2 });
             PressStart();
             Press(Buttons.A);
-            Assert.Equal(255, Field<MenuItem>("MyEvolutionButton").Opacity);
+            Assert.Equal(255, SceneField<MenuItem>("MyEvolutionButton").Opacity);
             Press(Buttons.DPadDown);
             Press(Buttons.A);
             Assert.Equal(2, GameState.GameData.LevelPack);
-            Assert.Equal("02", Field<Label>("MyLevelNoLabel").Text);
+            Assert.Equal("02", SceneField<Label>("MyLevelNoLabel").Text);
             Press(Buttons.DPadUp);
             Press(Buttons.DPadRight);
             Press(Buttons.A);
             Press(Buttons.A);
-            Assert.Equal("03", Field<Label>("MyLevelNoLabel").Text);
-            Assert.Equal(128, Field<MenuItem>("MyIncreaseButton").Opacity);
+            Assert.Equal("03", SceneField<Label>("MyLevelNoLabel").Text);
+            Assert.Equal(128, SceneField<MenuItem>("MyIncreaseButton").Opacity);
         }
 
         [Fact]
@@ -345,14 +339,14 @@ namespace FastBall2.Tests
         {
             OpenMenu(new GameData { CurrentTheme = "Futuristic", PlayMusic = false, GameDifficulty = 272f, HighestLevel = 4, CurrentLevel = 4 });
             PressStart();
-            Assert.Equal("FuturisticMenuBackground", Game.On(() => GameFixture.Field<Texture2D>(Field<Sprite>("MyMenuBackground"), "MyTexture2D").Name));
-            Assert.Equal(1, Game.On(() => Field<MenuItemToggle>("MyMusicYesNoToggle").SelectedIndex));
-            Assert.Equal(2, Game.On(() => Field<MenuItemToggle>("MyDifficultyToggle").SelectedIndex));
+            Assert.Equal("FuturisticMenuBackground", Game.On(() => Field<Texture2D>(SceneField<Sprite>("MyMenuBackground"), "MyTexture2D").Name));
+            Assert.Equal(1, Game.On(() => SceneField<MenuItemToggle>("MyMusicYesNoToggle").SelectedIndex));
+            Assert.Equal(2, Game.On(() => SceneField<MenuItemToggle>("MyDifficultyToggle").SelectedIndex));
             Assert.NotEqual(MediaState.Playing, Game.On(() => MediaPlayer.State));
 
             Press(Buttons.A);
             Press(Buttons.A);
-            Assert.Equal("04", Field<Label>("MyLevelNoLabel").Text);
+            Assert.Equal("04", SceneField<Label>("MyLevelNoLabel").Text);
         }
     }
 }
