@@ -21,7 +21,6 @@ namespace EasyStorage
 
     public enum SaveDeviceEventResponse
     {
-        Nothing,
         Force
     }
 
@@ -34,9 +33,9 @@ namespace EasyStorage
     {
         private readonly string MyFolderName;
 
-        public bool IsReady { get; private set; }
+        private string MyRootFolder;
 
-        protected string RootFolder { get; private set; }
+        public bool IsReady { get; private set; }
 
         public event EventHandler<SaveDeviceEventArgs> DeviceSelectorCanceled;
         public event EventHandler<SaveDeviceEventArgs> DeviceDisconnected;
@@ -55,13 +54,13 @@ namespace EasyStorage
         /// </summary>
         public void PromptForDevice()
         {
-            RootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "EasyStorage", MyFolderName);
+            MyRootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "EasyStorage", MyFolderName);
             IsReady = true;
         }
 
         public void Save(string containerName, string fileName, Action<Stream> saveAction)
         {
-            string folder = Path.Combine(RootFolder, containerName);
+            string folder = Path.Combine(MyRootFolder, containerName);
             Directory.CreateDirectory(folder);
             using (FileStream stream = new FileStream(Path.Combine(folder, fileName), FileMode.Create))
             {
@@ -71,7 +70,7 @@ namespace EasyStorage
 
         public void Load(string containerName, string fileName, Action<Stream> loadAction)
         {
-            using (FileStream stream = new FileStream(Path.Combine(RootFolder, containerName, fileName), FileMode.Open))
+            using (FileStream stream = new FileStream(Path.Combine(MyRootFolder, containerName, fileName), FileMode.Open))
             {
                 loadAction(stream);
             }

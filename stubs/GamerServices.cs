@@ -16,9 +16,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public enum MessageBoxIcon
     {
-        None,
-        Error,
-        Warning,
         Alert
     }
 
@@ -39,12 +36,10 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public class SignedInGamer : Gamer
     {
-        public PlayerIndex PlayerIndex { get; private set; }
         public GamerPrivileges Privileges { get; private set; }
 
-        internal SignedInGamer(PlayerIndex playerIndex)
+        internal SignedInGamer()
         {
-            PlayerIndex = playerIndex;
             Privileges = new GamerPrivileges { AllowPurchaseContent = true };
         }
     }
@@ -64,7 +59,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         internal void SignIn(PlayerIndex index)
         {
-            MyGamers[index] = new SignedInGamer(index);
+            MyGamers[index] = new SignedInGamer();
         }
     }
 

@@ -186,17 +186,11 @@ namespace FastBall2.Tests
                 {
                     try
                     {
-                        if (MyCurrent.Cancelled || !MyCurrent.Condition())
+                        if (!MyCurrent.Cancelled && !MyCurrent.Condition())
                         {
-                            if (!MyCurrent.Cancelled)
-                            {
-                                return;
-                            }
+                            return;
                         }
-                        else
-                        {
-                            MyCurrent.Done.TrySetResult(true);
-                        }
+                        MyCurrent.Done.TrySetResult(true);
                     }
                     catch (Exception e)
                     {
