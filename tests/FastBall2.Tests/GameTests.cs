@@ -296,6 +296,7 @@ namespace FastBall2.Tests
 
                 Game.Hold(Buttons.A);
                 Game.Until(() => !SceneField<bool>("IsWaitingForSaveDevice"));
+                Game.Frames(3);
                 Game.Hold(0);
                 Game.Until(() => SceneField<Layer>("MyMainMenuLayer").Actions.Count == 0);
                 Game.Press(Buttons.A);

@@ -68,6 +68,8 @@ namespace FastBall2.Tests
         {
             Game.Hold(Buttons.A);
             Game.Until(() => Director.CurrentScene is MenuScene && !SceneField<bool>("IsWaitingForSaveDevice"));
+            // a player's press lasts a few frames more: the menu manager sees A held before the release
+            Game.Frames(3);
             Game.Hold(0);
             WaitForMoves();
         }
