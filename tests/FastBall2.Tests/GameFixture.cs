@@ -117,6 +117,18 @@ namespace FastBall2.Tests
             Frames(1);
         }
 
+        /// <summary>
+        /// Presses A on the menu's start screen and lets go a few frames after the main menu is in,
+        /// as a player's press lasts: the menu manager sees A held before the release it ignores.
+        /// </summary>
+        public void PressStart()
+        {
+            Hold(Buttons.A);
+            Until(() => Director.CurrentScene is MenuScene && !SceneField<bool>("IsWaitingForSaveDevice"));
+            Frames(3);
+            Hold(0);
+        }
+
         private static readonly Buttons[] PadButtons =
         {
             Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back, Buttons.Start,

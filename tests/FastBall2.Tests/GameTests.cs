@@ -294,10 +294,7 @@ namespace FastBall2.Tests
                 Assert.Contains("'Experience'", Game.On(() => SceneField<Label>("MyPauseMessageLabel").Text));
                 Game.Until(() => Director.CurrentScene is MenuScene, 10);
 
-                Game.Hold(Buttons.A);
-                Game.Until(() => !SceneField<bool>("IsWaitingForSaveDevice"));
-                Game.Frames(3);
-                Game.Hold(0);
+                Game.PressStart();
                 Game.Until(() => SceneField<Layer>("MyMainMenuLayer").Actions.Count == 0);
                 Game.Press(Buttons.A);
                 Game.Until(() => SceneField<Layer>("MyLevelPackLayer").Actions.Count == 0);

@@ -66,11 +66,7 @@ namespace FastBall2.Tests
         /// </summary>
         private void PressStart()
         {
-            Game.Hold(Buttons.A);
-            Game.Until(() => Director.CurrentScene is MenuScene && !SceneField<bool>("IsWaitingForSaveDevice"));
-            // a player's press lasts a few frames more: the menu manager sees A held before the release
-            Game.Frames(3);
-            Game.Hold(0);
+            Game.PressStart();
             WaitForMoves();
         }
 
