@@ -84,6 +84,40 @@ namespace FastBall2.Tests
         }
 
         [Fact]
+        public void StoppedActionsLeaveTheActionManagerAtOnce()
+        {
+            Game.On(() =>
+            {
+                Layer node = new Layer();
+                Action move = new ActionMoveTo(TimeSpan.FromSeconds(1), new Vector2(100, 0));
+                Action sequence = new ActionSequence(new ActionScaleTo(TimeSpan.FromSeconds(1), new Vector2(2, 2)));
+                Action spawn = new ActionSpawn(new Action[] { new ActionRotateBy(TimeSpan.FromSeconds(1), 90) });
+                node.Actions.Add(move);
+                node.Actions.Add(sequence);
+                node.Actions.Add(spawn);
+                Step(0);
+                Step(0.5);
+                move.Stop();
+                sequence.Stop();
+                spawn.Stop();
+                Step(0.5);
+                Assert.Equal(new Vector2(50, 0), node.Position);
+                Assert.Equal(new Vector2(1.5f, 1.5f), node.Scale);
+                Assert.Equal(45, node.Rotation, 3);
+                Assert.Empty(node.Actions);
+            });
+        }
+
+        [Fact]
+        public void Adler32SumsLongBlocksOfHighBytesWithoutOverflow()
+        {
+            byte[] buffer = new byte[5560];
+            Array.Fill(buffer, (byte)0xFF);
+            uint adler = Ionic.Zlib.Adler.Adler32(0, null, 0, 0);
+            Assert.Equal(0xF216A384u, Ionic.Zlib.Adler.Adler32(adler, buffer, 0, buffer.Length));
+        }
+
+        [Fact]
         public void ChildrenKnowTheirParentUntilRemoved()
         {
             Game.On(() =>

@@ -14,7 +14,7 @@ namespace Draterio.Xna.Framework.Actions
 
         /// <summary>
         /// Is this action done?
-        /// This gets set true when all our member actions are.
+        /// This gets set true when all our member actions are, or when it is stopped.
         /// </summary>
         public override bool IsDone
         {
@@ -31,7 +31,7 @@ namespace Draterio.Xna.Framework.Actions
                     }
                 }
 
-                return done;
+                return done || PIsDone;
             }
         }
         

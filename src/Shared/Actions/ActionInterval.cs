@@ -31,7 +31,7 @@ namespace Draterio.Xna.Framework.Actions
         {
             get
             {
-                return (PElapsed >= PDuration);
+                return PIsDone || (PElapsed >= PDuration);
             }
         }
 

@@ -8,7 +8,7 @@ namespace Draterio.Xna.Framework.Actions
 	public class ActionSpawn : Action
 	{
 		protected Action[] MyActions;
-		// This action ends when all the given actions are finished.
+		// This action ends when all the given actions are finished, or when it is stopped.
 		public override bool IsDone
 		{
 			get
@@ -22,7 +22,7 @@ namespace Draterio.Xna.Framework.Actions
 						break;
 					}
 				}
-				return Done;
+				return Done || PIsDone;
 			}
 		}
 
