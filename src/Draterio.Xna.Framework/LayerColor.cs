@@ -38,7 +38,7 @@ namespace Draterio.Xna.Framework
 
         public override void Dispose()
         {
-            ((GraphicsResource)MyTexture2D).Dispose();
+            MyTexture2D.Dispose();
             base.Dispose();
         }
     }

@@ -335,7 +335,7 @@ namespace FastBall2_XBox360
 					{
 						if (GameState.GameData.GameDifficulty == 272)
 						{
-							MyBallJumpSinus = MyBallJumpSinus + Convert.ToSingle(GameState.GameData.GameDifficulty * gameTime.ElapsedGameTime.TotalSeconds * 1.3250000476837158d);
+							MyBallJumpSinus = MyBallJumpSinus + Convert.ToSingle(GameState.GameData.GameDifficulty * gameTime.ElapsedGameTime.TotalSeconds * 1.325f);
 						}
 						else
 						{
@@ -344,7 +344,7 @@ namespace FastBall2_XBox360
 					}
 					else
 					{
-						MyBallJumpSinus = MyBallJumpSinus + Convert.ToSingle(GameState.GameData.GameDifficulty * gameTime.ElapsedGameTime.TotalSeconds * 1.2000000476837158d);
+						MyBallJumpSinus = MyBallJumpSinus + Convert.ToSingle(GameState.GameData.GameDifficulty * gameTime.ElapsedGameTime.TotalSeconds * 1.2f);
 					}
 
 					if (MyBallJumpSinus > 180)
@@ -527,8 +527,8 @@ namespace FastBall2_XBox360
 											Point startPoints1 = Point.Zero;
 											Point startPoints2 = Point.Zero;
 
-											int tilesHoriztontalCount = Convert.ToInt32(MySheetSize.X / MyLevelMap.TileWidth);
-											Point tilePosition = new Point(((tileIndex - 1) % tilesHoriztontalCount) * MyLevelMap.TileWidth, Convert.ToInt32(System.Math.Floor((double)((tileIndex - 1) / tilesHoriztontalCount)) * MyLevelMap.TileHeight));
+											int tilesHorizontalCount = Convert.ToInt32(MySheetSize.X / MyLevelMap.TileWidth);
+											Point tilePosition = new Point(((tileIndex - 1) % tilesHorizontalCount) * MyLevelMap.TileWidth, Convert.ToInt32(System.Math.Floor((double)((tileIndex - 1) / tilesHorizontalCount)) * MyLevelMap.TileHeight));
 
 											if (MyBallMoveDirection == 0)
 											{
@@ -1096,12 +1096,12 @@ namespace FastBall2_XBox360
 							if (MyBallMoveDirection == 0)
 							{
 								MyBallPosition = new Vector2(-MyLevelMap.TileWidth / 2, (row * MyLevelMap.TileHeight) + (MyLevelMap.TileHeight / 2));
-								MyBallSprite.Position = new Vector2(-MyLevelMap.TileWidth / 2, (float)(5.5f * MyLevelMap.TileHeight));
+								MyBallSprite.Position = new Vector2(-MyLevelMap.TileWidth / 2, 5.5f * MyLevelMap.TileHeight);
 							}
 							else
 							{
 								MyBallPosition = new Vector2((MyLevelMap.Width * MyLevelMap.TileWidth) + (MyLevelMap.TileWidth / 2), (row * MyLevelMap.TileHeight) + (MyLevelMap.TileHeight / 2));
-								MyBallSprite.Position = new Vector2(Director.Game.GraphicsDevice.Viewport.Width + (MyLevelMap.TileWidth / 2), (float)(5.5f * MyLevelMap.TileHeight));
+								MyBallSprite.Position = new Vector2(Director.Game.GraphicsDevice.Viewport.Width + (MyLevelMap.TileWidth / 2), 5.5f * MyLevelMap.TileHeight);
 							}
 
 							MyLevelLayer.SetTile(col, row, 0);
@@ -1532,7 +1532,7 @@ namespace FastBall2_XBox360
 						case 17: // Death-Spike-Metallic
 						case 18: // Outside-Spike-Left
 						case 19: // Outside-Spike-Right
-							int tempIndex2 = 15 + Convert.ToInt32(Math.Round((double)(MyBlockAnimationCounter * 5f % 9f)));
+							int tempIndex2 = 15 + Convert.ToInt32(Math.Round(MyBlockAnimationCounter * 5f % 9f));
 							if (tempIndex2 > 19)
 								tempIndex2 = 19 - (tempIndex2 - 20);
 

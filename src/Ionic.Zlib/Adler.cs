@@ -91,7 +91,7 @@ namespace Ionic.Zlib
                 s1 %= BASE;
                 s2 %= BASE;
             }
-            return (uint)((s2 << 16) | s1);
+            return (s2 << 16) | s1;
         }
     }
 }

@@ -62,11 +62,11 @@ namespace Draterio.Xna.Framework.Menu
 					Vector2 origin = Vector2.Zero;
                     if (Origin.X > 0f)
                     {
-                        origin.X = image.Width / (float)(1 / Origin.X);
+                        origin.X = image.Width / (1 / Origin.X);
                     }
                     if (Origin.Y > 0f)
                     {
-                        origin.Y = image.Height / (float)(1 / Origin.Y);
+                        origin.Y = image.Height / (1 / Origin.Y);
                     }
 
                     Director.SpriteBatch.Draw(
