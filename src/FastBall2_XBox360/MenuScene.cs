@@ -209,11 +209,11 @@ namespace FastBall2_XBox360
 
             //Positioning
             this.MySettingsLabel.Position = new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2);
-            this.MyMusicLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width / 4), Convert.ToInt32(0));
+            this.MyMusicLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width / 4), 0);
             this.MyMusicMenu.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 1.5f));
             this.MySoundLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 3.0f)); 
             this.MySoundMenu.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 4.5f));
-            this.MyDifficultyLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width * 3 / 4), Convert.ToInt32(0));
+            this.MyDifficultyLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width * 3 / 4), 0);
             this.MyDifficultyMenu.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width * 3 / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 1.5f));
             this.MyThemeLabel.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width * 3 / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 3.0f));
             this.MyThemeMenu.Position = new Vector2(Convert.ToInt32(Director.Game.GraphicsDevice.Viewport.Width * 3 / 4), Convert.ToInt32(MyMusicLabel.Size.Y * 4.5f));
@@ -422,10 +422,10 @@ namespace FastBall2_XBox360
 
             //Done loading
             this.MyMenuClick = Director.Content.Load<SoundEffect>("MenuClick");
-            ActionInterval timeDelay = new ActionEaseSineOut(new ActionRotateBy(TimeSpan.FromSeconds(1.0f), 360.0f * 2));
+            ActionInterval spinBall = new ActionEaseSineOut(new ActionRotateBy(TimeSpan.FromSeconds(1.0f), 360.0f * 2));
             ActionInterval moveBall = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(1.0f), new Vector2(Director.Game.GraphicsDevice.Viewport.Width * 5.5f / 8, this.MyMenuLogo.Size.Y / 2 + 130)));
             ActionCallMethod animationFinishedMethod = new ActionCallMethod(RollAnimationFinished);
-            Action ballAction = new ActionSpawn(new Action[] { timeDelay, moveBall });
+            Action ballAction = new ActionSpawn(new Action[] { spinBall, moveBall });
             Action action = new ActionSequence(new Action[] { ballAction, animationFinishedMethod });
             if (GameState.GameData.PlayMusic && Microsoft.Xna.Framework.Media.MediaPlayer.GameHasControl && Microsoft.Xna.Framework.Media.MediaPlayer.State != Microsoft.Xna.Framework.Media.MediaState.Playing)
             {
@@ -483,7 +483,7 @@ namespace FastBall2_XBox360
                         {
                             PlayerSaveDevice saveDevice = new PlayerSaveDevice(index);
                             GameState.SetSaveDevice(saveDevice);
-                            ((SaveDevice)GameState.SaveDevice).PromptForDevice();
+                            GameState.SaveDevice.PromptForDevice();
                             Director.PlayerIndex = index;
                             this.IsStartShowing = false;
                         }
@@ -496,7 +496,7 @@ namespace FastBall2_XBox360
             }
             else if (this.IsWaitingForSaveDevice)
             {
-                if (GameState.SaveDevice == null || ((SaveDevice)GameState.SaveDevice).IsReady)
+                if (GameState.SaveDevice == null || GameState.SaveDevice.IsReady)
                 {
                     GameState.LoadSettings();
                     // This menu was built before the saved settings were loaded: build it again with them
@@ -642,15 +642,15 @@ namespace FastBall2_XBox360
 
                 // Bring in and show the play label
                 ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
-                ActionVisible makePlayLabelVisible = new ActionVisible(true);
-                ActionInterval playLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
-                ActionSequence playLabelSequence = new ActionSequence(delayAppear, makePlayLabelVisible, playLabelShow);
-                MyLevelPackLabel.Actions.Add(playLabelSequence);
+                ActionVisible makeLevelPackLabelVisible = new ActionVisible(true);
+                ActionInterval levelPackLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
+                ActionSequence levelPackLabelSequence = new ActionSequence(delayAppear, makeLevelPackLabelVisible, levelPackLabelShow);
+                MyLevelPackLabel.Actions.Add(levelPackLabelSequence);
                 ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
-                ActionVisible makePlayLayerVisible = new ActionVisible(true);
-                ActionInterval playLayerShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0, 70.0f)));
-                ActionSequence playLayerSequence = new ActionSequence(delayAppear2, makePlayLayerVisible, playLayerShow);
-                MyLevelPackLayer.Actions.Add(playLayerSequence);
+                ActionVisible makeLevelPackLayerVisible = new ActionVisible(true);
+                ActionInterval levelPackLayerShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0, 70.0f)));
+                ActionSequence levelPackLayerSequence = new ActionSequence(delayAppear2, makeLevelPackLayerVisible, levelPackLayerShow);
+                MyLevelPackLayer.Actions.Add(levelPackLayerSequence);
                 XBoxMenuManager.Clear();
                 XBoxMenuManager.MenuItems.Add(MyBeginningButton, new XBoxMenuItem(MyBeginningButton, null, null, MyLevelPackBackButton, MyEvolutionButton));
                 XBoxMenuManager.MenuItems.Add(MyEvolutionButton, new XBoxMenuItem(MyEvolutionButton, null, null, MyBeginningButton, MyExperienceButton));
@@ -817,11 +817,11 @@ namespace FastBall2_XBox360
             ActionInterval creditsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
             ActionSequence creditsLabelSequence = new ActionSequence(delayAppear, makeCreditsLabelVisible, creditsLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
-            ActionVisible makeSettingsLayerVisible = new ActionVisible(true);
-            ActionInterval settingsLayerShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
-            ActionSequence settingsLayerSequence = new ActionSequence(delayAppear2, makeSettingsLayerVisible, settingsLayerShow);
+            ActionVisible makeCreditsTextVisible = new ActionVisible(true);
+            ActionInterval creditsTextShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
+            ActionSequence creditsTextSequence = new ActionSequence(delayAppear2, makeCreditsTextVisible, creditsTextShow);
             this.MyCreditsLabel.Actions.Add(creditsLabelSequence);
-            this.MyCreditsText.Actions.Add(settingsLayerSequence);
+            this.MyCreditsText.Actions.Add(creditsTextSequence);
 
             this.IsCreditsShowing = true;
 
@@ -860,13 +860,13 @@ namespace FastBall2_XBox360
             ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeStatisticsLabelVisible = new ActionVisible(true);
             ActionInterval statisticsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
-            ActionSequence StatisticsLabelSequence = new ActionSequence(delayAppear, makeStatisticsLabelVisible, statisticsLabelShow);
+            ActionSequence statisticsLabelSequence = new ActionSequence(delayAppear, makeStatisticsLabelVisible, statisticsLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
-            ActionVisible makeSettingsLayerVisible = new ActionVisible(true);
-            ActionInterval settingsLayerShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5.5f / 8.0f)));
-            ActionSequence settingsLayerSequence = new ActionSequence(delayAppear2, makeSettingsLayerVisible, settingsLayerShow);
-            this.MyStatisticsLabel.Actions.Add(StatisticsLabelSequence);
-            this.MyStatisticsText.Actions.Add(settingsLayerSequence);
+            ActionVisible makeStatisticsTextVisible = new ActionVisible(true);
+            ActionInterval statisticsTextShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5.5f / 8.0f)));
+            ActionSequence statisticsTextSequence = new ActionSequence(delayAppear2, makeStatisticsTextVisible, statisticsTextShow);
+            this.MyStatisticsLabel.Actions.Add(statisticsLabelSequence);
+            this.MyStatisticsText.Actions.Add(statisticsTextSequence);
 
             this.IsStatisticsShowing = true;
 
@@ -926,24 +926,24 @@ namespace FastBall2_XBox360
             {
                 this.MyMenuClick.Play();
             }
-            ActionVisible makeOptionsLabelInvisible = new ActionVisible(false);
-            ActionInterval optionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionSequence optionsLabelSequence = new ActionSequence(optionsLabelHide, makeOptionsLabelInvisible);
-            ActionInterval optionsMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
-            ActionVisible makeOptionsMenuInvisible = new ActionVisible(false);
-            ActionSequence optionsMenuSequence = new ActionSequence(optionsMenuHide, makeOptionsMenuInvisible);
-            this.MyCreditsLabel.Actions.Add(optionsLabelSequence);
-            this.MyCreditsText.Actions.Add(optionsMenuSequence);
+            ActionVisible makeCreditsLabelInvisible = new ActionVisible(false);
+            ActionInterval creditsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionSequence creditsLabelSequence = new ActionSequence(creditsLabelHide, makeCreditsLabelInvisible);
+            ActionInterval creditsTextHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
+            ActionVisible makeCreditsTextInvisible = new ActionVisible(false);
+            ActionSequence creditsTextSequence = new ActionSequence(creditsTextHide, makeCreditsTextInvisible);
+            this.MyCreditsLabel.Actions.Add(creditsLabelSequence);
+            this.MyCreditsText.Actions.Add(creditsTextSequence);
             ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeOptionsLabelVisible = new ActionVisible(true);
             ActionInterval optionsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
-            ActionSequence settingsLabelSequence = new ActionSequence(delayAppear, makeOptionsLabelVisible, optionsLabelShow);
+            ActionSequence optionsLabelSequence = new ActionSequence(delayAppear, makeOptionsLabelVisible, optionsLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeOptionsMenuVisible = new ActionVisible(true);
             ActionInterval optionsMenuShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
-            ActionSequence settingsMenuSequence = new ActionSequence(delayAppear2, makeOptionsMenuVisible, optionsMenuShow);
-            this.MyOptionsLabel.Actions.Add(settingsLabelSequence);
-            this.MyOptionsMenu.Actions.Add(settingsMenuSequence);
+            ActionSequence optionsMenuSequence = new ActionSequence(delayAppear2, makeOptionsMenuVisible, optionsMenuShow);
+            this.MyOptionsLabel.Actions.Add(optionsLabelSequence);
+            this.MyOptionsMenu.Actions.Add(optionsMenuSequence);
 
             this.IsCreditsShowing = false;
 
@@ -978,22 +978,22 @@ namespace FastBall2_XBox360
                 this.MyColorLayer.Visible = true;
                 ActionFadeIn fadeIn = new ActionFadeIn(TimeSpan.FromSeconds(0.5));
                 ActionInterval delay = new ActionInterval(TimeSpan.FromSeconds(0.5));
-                ActionCallMethod playFadeInFinished = new ActionCallMethod(ThemeChangeFadeInFinished);
-                ActionSequence fadeInSequence = new ActionSequence(fadeIn, delay, playFadeInFinished);
+                ActionCallMethod themeChangeFadeInFinished = new ActionCallMethod(ThemeChangeFadeInFinished);
+                ActionSequence fadeInSequence = new ActionSequence(fadeIn, delay, themeChangeFadeInFinished);
                 this.MyColorLayer.Actions.Add(fadeInSequence);
             }
             else
             {
                 // Hide the settings menu scene and move it in
-                ActionInterval hideMainMenu = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-                ActionVisible visibleMainMenu = new ActionVisible(false);
-                ActionSequence hideMainMenuSequence = new ActionSequence(hideMainMenu, visibleMainMenu);
-                this.MySettingsLabel.Actions.Add(hideMainMenuSequence);
+                ActionInterval hideSettingsLabel = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+                ActionVisible visibleSettingsLabel = new ActionVisible(false);
+                ActionSequence hideSettingsLabelSequence = new ActionSequence(hideSettingsLabel, visibleSettingsLabel);
+                this.MySettingsLabel.Actions.Add(hideSettingsLabelSequence);
 
-                ActionInterval hideOptionsMenu = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0.0f, Director.Game.GraphicsDevice.Viewport.Height * 1.5f)));
-                ActionVisible hideOptionsMenuVisible = new ActionVisible(false);
-                ActionSequence hideOptionsMenuSequence = new ActionSequence(hideOptionsMenu, hideOptionsMenuVisible);
-                this.MySettingsLayer.Actions.Add(hideOptionsMenuSequence);
+                ActionInterval hideSettingsLayer = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0.0f, Director.Game.GraphicsDevice.Viewport.Height * 1.5f)));
+                ActionVisible hideSettingsLayerVisible = new ActionVisible(false);
+                ActionSequence hideSettingsLayerSequence = new ActionSequence(hideSettingsLayer, hideSettingsLayerVisible);
+                this.MySettingsLayer.Actions.Add(hideSettingsLayerSequence);
 
                 // Bring in options menu
                 ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
@@ -1114,22 +1114,22 @@ namespace FastBall2_XBox360
             {
                 this.MyMenuClick.Play();
             }
-            ActionVisible makeOptionsLabelInvisible = new ActionVisible(false);
-            ActionInterval optionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionSequence optionsLabelSequence = new ActionSequence(optionsLabelHide, makeOptionsLabelInvisible);
-            ActionInterval optionsMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
-            ActionVisible makeOptionsMenuInvisible = new ActionVisible(false);
-            ActionSequence optionsMenuSequence = new ActionSequence(optionsMenuHide, makeOptionsMenuInvisible);
-            this.MyHelpLabel.Actions.Add(optionsLabelSequence);
-            this.MyHelpMenu.Actions.Add(optionsMenuSequence);
+            ActionVisible makeHelpLabelInvisible = new ActionVisible(false);
+            ActionInterval helpLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionSequence helpLabelSequence = new ActionSequence(helpLabelHide, makeHelpLabelInvisible);
+            ActionInterval helpMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
+            ActionVisible makeHelpMenuInvisible = new ActionVisible(false);
+            ActionSequence helpMenuSequence = new ActionSequence(helpMenuHide, makeHelpMenuInvisible);
+            this.MyHelpLabel.Actions.Add(helpLabelSequence);
+            this.MyHelpMenu.Actions.Add(helpMenuSequence);
             ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeInstructionsLabelVisible = new ActionVisible(true);
             ActionInterval instructionsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
             ActionSequence instructionsLabelSequence = new ActionSequence(delayAppear, makeInstructionsLabelVisible, instructionsLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
-            ActionVisible makeSettingsLayerVisible = new ActionVisible(true);
+            ActionVisible makeInstructionsImageVisible = new ActionVisible(true);
             ActionInterval instructionsImageShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
-            ActionSequence instructionsImageSequence = new ActionSequence(delayAppear2, makeSettingsLayerVisible, instructionsImageShow);
+            ActionSequence instructionsImageSequence = new ActionSequence(delayAppear2, makeInstructionsImageVisible, instructionsImageShow);
             this.MyInstructionsLabel.Actions.Add(instructionsLabelSequence);
             this.MyInstructionsImage.Actions.Add(instructionsImageSequence);
 
@@ -1163,14 +1163,14 @@ namespace FastBall2_XBox360
                 this.MyMenuClick.Play();
             }
             // Hide the help menu scene
-            ActionVisible makeOptionsLabelInvisible = new ActionVisible(false);
-            ActionInterval optionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionSequence optionsLabelSequence = new ActionSequence(optionsLabelHide, makeOptionsLabelInvisible);
-            ActionInterval optionsMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
-            ActionVisible makeOptionsMenuInvisible = new ActionVisible(false);
-            ActionSequence optionsMenuSequence = new ActionSequence(optionsMenuHide, makeOptionsMenuInvisible);
-            this.MyHelpLabel.Actions.Add(optionsLabelSequence);
-            this.MyHelpMenu.Actions.Add(optionsMenuSequence);
+            ActionVisible makeHelpLabelInvisible = new ActionVisible(false);
+            ActionInterval helpLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionSequence helpLabelSequence = new ActionSequence(helpLabelHide, makeHelpLabelInvisible);
+            ActionInterval helpMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
+            ActionVisible makeHelpMenuInvisible = new ActionVisible(false);
+            ActionSequence helpMenuSequence = new ActionSequence(helpMenuHide, makeHelpMenuInvisible);
+            this.MyHelpLabel.Actions.Add(helpLabelSequence);
+            this.MyHelpMenu.Actions.Add(helpMenuSequence);
 
             //Bring back the logo and main menu
             ActionInterval logoMoveInDelay = new ActionInterval(TimeSpan.FromSeconds(0.5f));
@@ -1211,24 +1211,24 @@ namespace FastBall2_XBox360
             {
                 this.MyMenuClick.Play();
             }
-            ActionVisible makeOptionsLabelInvisible = new ActionVisible(false);
-            ActionInterval optionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionSequence optionsLabelSequence = new ActionSequence(optionsLabelHide, makeOptionsLabelInvisible);
-            ActionInterval optionsMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
-            ActionVisible makeOptionsMenuInvisible = new ActionVisible(false);
-            ActionSequence optionsMenuSequence = new ActionSequence(optionsMenuHide, makeOptionsMenuInvisible);
-            this.MyInstructionsLabel.Actions.Add(optionsLabelSequence);
-            this.MyInstructionsImage.Actions.Add(optionsMenuSequence);
+            ActionVisible makeInstructionsLabelInvisible = new ActionVisible(false);
+            ActionInterval instructionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionSequence instructionsLabelSequence = new ActionSequence(instructionsLabelHide, makeInstructionsLabelInvisible);
+            ActionInterval instructionsImageHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
+            ActionVisible makeInstructionsImageInvisible = new ActionVisible(false);
+            ActionSequence instructionsImageSequence = new ActionSequence(instructionsImageHide, makeInstructionsImageInvisible);
+            this.MyInstructionsLabel.Actions.Add(instructionsLabelSequence);
+            this.MyInstructionsImage.Actions.Add(instructionsImageSequence);
             ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
-            ActionVisible makeCreditsLabelVisible = new ActionVisible(true);
-            ActionInterval creditsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
-            ActionSequence settingsLabelSequence = new ActionSequence(delayAppear, makeCreditsLabelVisible, creditsLabelShow);
+            ActionVisible makeHelpLabelVisible = new ActionVisible(true);
+            ActionInterval helpLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
+            ActionSequence helpLabelSequence = new ActionSequence(delayAppear, makeHelpLabelVisible, helpLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
-            ActionVisible makeOptionsMenuVisible = new ActionVisible(true);
-            ActionInterval optionsMenuShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
-            ActionSequence settingsMenuSequence = new ActionSequence(delayAppear2, makeOptionsMenuVisible, optionsMenuShow);
-            this.MyHelpLabel.Actions.Add(settingsLabelSequence);
-            this.MyHelpMenu.Actions.Add(settingsMenuSequence);
+            ActionVisible makeHelpMenuVisible = new ActionVisible(true);
+            ActionInterval helpMenuShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
+            ActionSequence helpMenuSequence = new ActionSequence(delayAppear2, makeHelpMenuVisible, helpMenuShow);
+            this.MyHelpLabel.Actions.Add(helpLabelSequence);
+            this.MyHelpMenu.Actions.Add(helpMenuSequence);
 
             this.IsInstructionsShowing = false;
 
@@ -1380,10 +1380,10 @@ namespace FastBall2_XBox360
                 this.MyMenuClick.Play();
             }
             // Hide the play label
-            ActionInterval hideInstructions = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionVisible hideInstructionsVisible = new ActionVisible(false);
-            ActionSequence hideInstructionsSequence = new ActionSequence(hideInstructions, hideInstructionsVisible);
-            this.MyPlayLabel.Actions.Add(hideInstructionsSequence);
+            ActionInterval hidePlayLabel = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionVisible hidePlayLabelVisible = new ActionVisible(false);
+            ActionSequence hidePlayLabelSequence = new ActionSequence(hidePlayLabel, hidePlayLabelVisible);
+            this.MyPlayLabel.Actions.Add(hidePlayLabelSequence);
 
             // Hide the play scene
             ActionInterval hidePlayMenu = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0f, Director.Game.GraphicsDevice.Viewport.Height * 1.5f)));
@@ -1535,15 +1535,15 @@ namespace FastBall2_XBox360
                 this.MyMenuClick.Play();
             }
             // Hide the level pack scene
-            ActionInterval hideMainMenu = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionVisible visibleMainMenu = new ActionVisible(false);
-            ActionSequence hideMainMenuSequence = new ActionSequence(hideMainMenu, visibleMainMenu);
-            this.MyLevelPackLabel.Actions.Add(hideMainMenuSequence);
+            ActionInterval hideLevelPackLabel = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionVisible visibleLevelPackLabel = new ActionVisible(false);
+            ActionSequence hideLevelPackLabelSequence = new ActionSequence(hideLevelPackLabel, visibleLevelPackLabel);
+            this.MyLevelPackLabel.Actions.Add(hideLevelPackLabelSequence);
 
-            ActionInterval hideOptionsMenu = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0.0f, Director.Game.GraphicsDevice.Viewport.Height * 1.5f)));
-            ActionVisible hideOptionsMenuVisible = new ActionVisible(false);
-            ActionSequence hideOptionsMenuSequence = new ActionSequence(hideOptionsMenu, hideOptionsMenuVisible);
-            this.MyLevelPackLayer.Actions.Add(hideOptionsMenuSequence);
+            ActionInterval hideLevelPackLayer = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(0.0f, Director.Game.GraphicsDevice.Viewport.Height * 1.5f)));
+            ActionVisible hideLevelPackLayerVisible = new ActionVisible(false);
+            ActionSequence hideLevelPackLayerSequence = new ActionSequence(hideLevelPackLayer, hideLevelPackLayerVisible);
+            this.MyLevelPackLayer.Actions.Add(hideLevelPackLayerSequence);
 
             //Bring back the logo and main menu
             ActionInterval logoMoveInDelay = new ActionInterval(TimeSpan.FromSeconds(0.5f));
@@ -1690,24 +1690,24 @@ namespace FastBall2_XBox360
             {
                 this.MyMenuClick.Play();
             }
-            ActionVisible makeOptionsLabelInvisible = new ActionVisible(false);
-            ActionInterval optionsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
-            ActionSequence optionsLabelSequence = new ActionSequence(optionsLabelHide, makeOptionsLabelInvisible);
-            ActionInterval optionsMenuHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
-            ActionVisible makeOptionsMenuInvisible = new ActionVisible(false);
-            ActionSequence optionsMenuSequence = new ActionSequence(optionsMenuHide, makeOptionsMenuInvisible);
-            this.MyStatisticsLabel.Actions.Add(optionsLabelSequence);
-            this.MyStatisticsText.Actions.Add(optionsMenuSequence);
+            ActionVisible makeStatisticsLabelInvisible = new ActionVisible(false);
+            ActionInterval statisticsLabelHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, -Director.Game.GraphicsDevice.Viewport.Height / 2)));
+            ActionSequence statisticsLabelSequence = new ActionSequence(statisticsLabelHide, makeStatisticsLabelInvisible);
+            ActionInterval statisticsTextHide = new ActionEaseSineIn(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 3 / 2)));
+            ActionVisible makeStatisticsTextInvisible = new ActionVisible(false);
+            ActionSequence statisticsTextSequence = new ActionSequence(statisticsTextHide, makeStatisticsTextInvisible);
+            this.MyStatisticsLabel.Actions.Add(statisticsLabelSequence);
+            this.MyStatisticsText.Actions.Add(statisticsTextSequence);
             ActionInterval delayAppear = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeOptionsLabelVisible = new ActionVisible(true);
             ActionInterval optionsLabelShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height / 8)));
-            ActionSequence settingsLabelSequence = new ActionSequence(delayAppear, makeOptionsLabelVisible, optionsLabelShow);
+            ActionSequence optionsLabelSequence = new ActionSequence(delayAppear, makeOptionsLabelVisible, optionsLabelShow);
             ActionInterval delayAppear2 = new ActionInterval(TimeSpan.FromSeconds(0.5));
             ActionVisible makeOptionsMenuVisible = new ActionVisible(true);
             ActionInterval optionsMenuShow = new ActionEaseSineOut(new ActionMoveTo(TimeSpan.FromSeconds(0.5), new Vector2(Director.Game.GraphicsDevice.Viewport.Width / 2, Director.Game.GraphicsDevice.Viewport.Height * 5 / 8)));
-            ActionSequence settingsMenuSequence = new ActionSequence(delayAppear2, makeOptionsMenuVisible, optionsMenuShow);
-            this.MyOptionsLabel.Actions.Add(settingsLabelSequence);
-            this.MyOptionsMenu.Actions.Add(settingsMenuSequence);
+            ActionSequence optionsMenuSequence = new ActionSequence(delayAppear2, makeOptionsMenuVisible, optionsMenuShow);
+            this.MyOptionsLabel.Actions.Add(optionsLabelSequence);
+            this.MyOptionsMenu.Actions.Add(optionsMenuSequence);
 
             this.IsStatisticsShowing = false;
 
