@@ -1,8 +1,5 @@
-using System;
-using System.Linq;
 using Draterio.Xna;
 using Draterio.Xna.Framework;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Draterio.Xna.Framework.Tmx;
 using Microsoft.Xna.Framework.Content;
