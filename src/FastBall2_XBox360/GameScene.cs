@@ -785,8 +785,6 @@ namespace FastBall2_XBox360
 			}
 
 			#endregion
-
-			base.Update(gameTime, transform);
 		}
 
 		private void UpdateTapState()

@@ -20,12 +20,8 @@ namespace FastBall2_XBox360
             if (SaveDevice != null)
             {
                 Director.Game.Components.Remove(SaveDevice);
-                SaveDevice.DeviceSelectorCanceled -= (s, e) => { e.Response = SaveDeviceEventResponse.Force; };
-                SaveDevice.DeviceDisconnected -= (s, e) =>
-                {
-                    SetSaveDevice(null);
-                    e.Response = SaveDeviceEventResponse.Force;
-                };
+                SaveDevice.DeviceSelectorCanceled -= SaveDevice_DeviceSelectorCanceled;
+                SaveDevice.DeviceDisconnected -= SaveDevice_DeviceDisconnected;
             }
 
             SaveDevice = saveDevice;
@@ -33,17 +29,21 @@ namespace FastBall2_XBox360
             if (saveDevice != null)
             {
                 Director.Game.Components.Add(SaveDevice);
-                SaveDevice.DeviceSelectorCanceled += (s, e) =>
-                {
-                    e.Response = SaveDeviceEventResponse.Force;
-                };
-                SaveDevice.DeviceDisconnected += (s, e) =>
-                {
-                    SetSaveDevice(null);
-                    e.Response = SaveDeviceEventResponse.Force;
-                };
+                SaveDevice.DeviceSelectorCanceled += SaveDevice_DeviceSelectorCanceled;
+                SaveDevice.DeviceDisconnected += SaveDevice_DeviceDisconnected;
             }
 
+        }
+
+        private static void SaveDevice_DeviceSelectorCanceled(object sender, SaveDeviceEventArgs e)
+        {
+            e.Response = SaveDeviceEventResponse.Force;
+        }
+
+        private static void SaveDevice_DeviceDisconnected(object sender, SaveDeviceEventArgs e)
+        {
+            SetSaveDevice(null);
+            e.Response = SaveDeviceEventResponse.Force;
         }
 
         public static void SaveSettings()

@@ -1522,7 +1522,7 @@ namespace FastBall2_XBox360
                 XBoxMenuManager.MenuItems.Add(MyPlayBackButton, new XBoxMenuItem(MyPlayBackButton, null, null, MyStartButton, MyDecreaseButton));
                 XBoxMenuManager.CurrentItem = XBoxMenuManager.MenuItems[MyStartButton];
                 XBoxMenuManager.BackItem = XBoxMenuManager.MenuItems[MyPlayBackButton];
-                this.MyBackText.Visible = false;
+                this.MyBackText.Visible = true;
             }
         }
 
