@@ -75,13 +75,11 @@ namespace Draterio.Xna.Framework
             switch (e.Action)
             {
                 case EventyList<Draterio.Xna.Framework.Actions.Action>.ListAction.Insert:
-                    break;
                 case EventyList<Draterio.Xna.Framework.Actions.Action>.ListAction.Add:
                     e.Item.InitializeTarget(this);
                     ActionManager.Actions.Add(e.Item);
                     break;
                 case EventyList<Draterio.Xna.Framework.Actions.Action>.ListAction.RemoveAt:
-                    break;
                 case EventyList<Draterio.Xna.Framework.Actions.Action>.ListAction.Remove:
                     ActionManager.Actions.Remove(e.Item);
                     break;
@@ -95,12 +93,10 @@ namespace Draterio.Xna.Framework
             switch (e.Action)
             {
                 case EventyList<Node>.ListAction.Insert:
-                    break;
                 case EventyList<Node>.ListAction.Add:
                     e.Item.Parent = this;
                     break;
                 case EventyList<Node>.ListAction.RemoveAt:
-                    break;
                 case EventyList<Node>.ListAction.Remove:
                     e.Item.Parent = null;
                     break;

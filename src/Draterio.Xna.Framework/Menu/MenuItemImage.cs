@@ -22,13 +22,13 @@ namespace Draterio.Xna.Framework.Menu
 			if (selectedImage != String.Empty) 
 			{
 				MySelectedImage = Director.Content.Load<Texture2D>(selectedImage);
-				Size = new Vector2(MyNormalImage.Width, MyNormalImage.Height);
+				Size = new Vector2(MySelectedImage.Width, MySelectedImage.Height);
 			}
 
 			if (disabledImage != String.Empty) 
 			{
 				MyDisabledImage = Director.Content.Load<Texture2D>(disabledImage);
-				Size = new Vector2(MyNormalImage.Width, MyNormalImage.Height);
+				Size = new Vector2(MyDisabledImage.Width, MyDisabledImage.Height);
 			}
 
 			MyClickMethod = clickMethod;

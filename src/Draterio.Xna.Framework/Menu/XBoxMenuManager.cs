@@ -168,6 +168,7 @@ namespace Draterio.Xna.Framework.Menu
                     }
                     else
                     {
+                        PBackItem.MenuItem.Selected = false;
                         IgnoreNextButtonUp = false;
                     }
                 }

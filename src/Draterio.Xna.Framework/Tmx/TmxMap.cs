@@ -51,7 +51,8 @@ namespace Draterio.Xna.Framework.Tmx
             foreach (XElement layer in map.Elements("layer"))
             {
                 TmxLayer tmxLayer = new TmxLayer((string)layer.Attribute("name"), (int)layer.Attribute("width"), (int)layer.Attribute("height"));
-                int[] data = layer.Element("data").Value.Split(new[] { ',', '\n', '\r', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                // A tile id's top three bits are its flip flags; the tile is drawn unflipped.
+                int[] data = layer.Element("data").Value.Split(new[] { ',', '\n', '\r', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(gid => (int)(uint.Parse(gid) & 0x1FFFFFFF)).ToArray();
                 tmxLayer.LoadData(data, this);
                 Layers[tmxLayer.Name] = tmxLayer;
                 Children.Add(tmxLayer);
